@@ -1,0 +1,27 @@
+using BrariTro.Controller;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace BrariTro.Tabs.ElleBexIDTab
+{
+    /// <summary>
+    /// Interaction logic for ThisDeviceID.xaml
+    /// </summary>
+    public partial class ThisDeviceID : UserControl
+    {
+        public ThisDeviceID()
+        {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Passes this row itself, so the controller knows which device entry's delete button was
+        /// pressed.
+        /// </summary>
+        private void deleteClicked(object sender, RoutedEventArgs e)
+        {
+            DevicesOfIDController.getInstance().deleteClicked(this);
+        }
+
+    }
+}
