@@ -4,7 +4,7 @@ using System.IO;
 using System.Windows.Media.Imaging;
 using BrariTro.CoreClasses;
 using BrariTro.CoreClasses.Cryptography.CryptoLib;
-using BrariTro.Messages.ResultCodeMsg;
+using static BrariTro.Messages.ResultCodeMsg;
 using BrariTro.Model;
 using BrariTro.Network;
 using System.Windows;

@@ -2,6 +2,7 @@ using System;
 using BrariTro.Model;
 using BrariTro.CoreClasses;
 using BrariTro.CoreClasses.ASN._1;
+using BrariTro.CoreClasses.SecPKIServer;
 using BrariTro.CoreClasses.Cryptography.CryptoLib;
 
 namespace BrariTro.Messages {

@@ -61,7 +61,16 @@ namespace BrariTro.Messages {
 			kResultSigningIsDisabled = 200,
 			kResultLdapPasswordWrong = 300,
 			kResultLdapPasswordMissing = 301,
-			kResultLdapPasswordGiven = 302
+			kResultLdapPasswordGiven = 302,
+			kResultLdapConnectionProblem = 303,
+			kResultLdapWrongUsername = 304,
+			kResultLdapPasswordNotAllowed = 305,
+			kResultSessionMissingData = 35,
+			kResultTolerationTimeActive = 39,
+			kResultNoPushService = 109,
+			kResultHTTP403 = 403,
+			kResultHTTP404 = 404,
+			kResultHTTP502 = 502
 		}
 
 		public enum ServerMessageType {
@@ -192,6 +201,7 @@ namespace BrariTro.Messages {
 
 		public override void addRequiredParameters (ASNSequenceOrSet msgBody)
 		{
+			base.addRequiredParameters (msgBody);
 			msgBody.addComponent (new ASNInteger (GalroTo.Utilities.Mathematics.BigInteger.valueOf ((int)resultCode)));
 		}
 	}

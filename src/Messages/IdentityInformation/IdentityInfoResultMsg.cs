@@ -1,5 +1,5 @@
 using System;
-using BrariTro.Model.MobileAuthAccount;
+using static BrariTro.Model.MobileAuthAccount;
 
 namespace BrariTro.Messages.IdentityInformation {
     /// <summary>

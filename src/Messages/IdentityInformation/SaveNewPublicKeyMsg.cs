@@ -1,8 +1,5 @@
 using BrariTro.CoreClasses;
 using BrariTro.CoreClasses.ASN._1;
-using GalroTo.Utilities.Encoders;
-using GalroTo.Utilities.Encoders.Binary;
-using GalroTo.Utilities.ExtendedClasses;
 using GalroTo.Utilities.Mathematics;
 using System;
 using Microsoft.Win32;

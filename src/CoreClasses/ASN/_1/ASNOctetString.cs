@@ -8,6 +8,8 @@ namespace BrariTro.CoreClasses.ASN._1
 {
     public class ASNOctetString : ASNObject
     {
+        public const int kASNAnnotation = DER.TAG_OCTET_STRING;
+
         // Fields.
         bool streamExhausted;
         long valueDerStreamLen;

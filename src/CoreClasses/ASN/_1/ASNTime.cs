@@ -8,7 +8,7 @@ namespace BrariTro.CoreClasses.ASN._1
     public class ASNTime : ASNObject
     {
 
-        public static string dfUTCDate = "yyMMddHHmmssZ";
+        public static string dfUTCDate = "yyMMddHHmm";
 
         public static string dfGeneralizedDate = "yyyyMMddHHmm";
 
@@ -53,26 +53,25 @@ namespace BrariTro.CoreClasses.ASN._1
                     var i = 0;
                     if (generalizedTime)
                     {
-                        DateTime.TryParseExact(str, dfGeneralizedDate, null, System.Globalization.DateTimeStyles.None, out date);
+                        DateTime.TryParseExact(str.Substring(0, 12), dfGeneralizedDate, null, System.Globalization.DateTimeStyles.None, out date);
                         i = 4;
                     }
                     else
                     {
-                        DateTime.TryParseExact(str, dfUTCDate, null, System.Globalization.DateTimeStyles.None, out date);
+                        DateTime.TryParseExact(str.Substring(0, 10), dfUTCDate, null, System.Globalization.DateTimeStyles.None, out date);
                         i = 2;
-                        return;
                     }
                     var currChar = str.ElementAt<char>(i + 8);
                     switch (currChar)
                     {
                         case '+':
                         case '-':
-                            parseGMTOffset(str.Substring(i + 9, i + 13));
+                            parseGMTOffset(str.Substring(i + 8, 5));
                             break;
                         case 'Z':
                             break;
                         default:
-                            date.AddSeconds((double)Int32.Parse(str.Substring(i + 8, i + 10)));
+                            date = date.AddSeconds((double)Int32.Parse(str.Substring(i + 8, 2)));
                             codeSeconds = true;
                             if (str.Length > i + 10)
                             {
@@ -83,7 +82,7 @@ namespace BrariTro.CoreClasses.ASN._1
                                         break;
                                     case '+':
                                     case '-':
-                                        parseGMTOffset(str.Substring(i + 10, i + 15));
+                                        parseGMTOffset(str.Substring(i + 10, 5));
                                         break;
                                     case '.':
                                         var sI = i + 11;
@@ -92,7 +91,7 @@ namespace BrariTro.CoreClasses.ASN._1
                                         {
                                             eI++;
                                         }
-                                        fraction = str.Substring(sI, eI);
+                                        fraction = str.Substring(sI, eI - sI);
                                         currChar = str.ElementAt<char>(eI);
                                         switch (currChar)
                                         {
@@ -100,7 +99,7 @@ namespace BrariTro.CoreClasses.ASN._1
                                                 break;
                                             case '+':
                                             case '-':
-                                                parseGMTOffset(str.Substring(eI, eI + 5));
+                                                parseGMTOffset(str.Substring(eI, 5));
                                                 break;
                                             default:
                                                 throw new FormatException("ASNTime after fraction " + str);
@@ -154,8 +153,8 @@ namespace BrariTro.CoreClasses.ASN._1
         /// <param name="gmtOffsetStr"></param>
         private void parseGMTOffset(string gmtOffsetStr)
         {
-            gmtOffsetHours = Int32.Parse(gmtOffsetStr.Substring(1, 3));
-            gmtOffsetMinutes = Int32.Parse(gmtOffsetStr.Substring(3, 5));
+            gmtOffsetHours = Int32.Parse(gmtOffsetStr.Substring(1, 2));
+            gmtOffsetMinutes = Int32.Parse(gmtOffsetStr.Substring(3, 2));
             gmtPlus = gmtOffsetStr.ElementAt<char>(0) == '+';
         }
 

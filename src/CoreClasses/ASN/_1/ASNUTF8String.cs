@@ -10,6 +10,8 @@ namespace BrariTro.CoreClasses.ASN._1
     /// </summary>
     public class ASNUTF8String : ASNObject
     {
+        public const int kASNAnnotation = DER.TAG_UTF8_STRING;
+
         public ASNUTF8String(byte[] valueDer)
         {
             init(valueDer);

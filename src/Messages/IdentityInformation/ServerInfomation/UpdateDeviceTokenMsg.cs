@@ -1,6 +1,5 @@
 using BrariTro.CoreClasses;
 using BrariTro.CoreClasses.ASN._1;
-using GalroTo.Utilities.Encoders;
 using GalroTo.Utilities.Mathematics;
 using Microsoft.Win32;
 

@@ -1,0 +1,30 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute
+    {
+    }
+}
+
+namespace BrariTro.Tests
+{
+    /// <summary>
+    /// Points the program's folder (application data under Mono: XDG_CONFIG_HOME, where the log
+    /// and the storage live) at a temporary folder before any test runs.
+    /// </summary>
+    internal static class TestFolder
+    {
+        internal static readonly string path = Path.Combine(Path.GetTempPath(), "BrariTro.Tests." + Guid.NewGuid().ToString("N"));
+
+        [ModuleInitializer]
+        internal static void init()
+        {
+            Directory.CreateDirectory(path);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", path);
+        }
+    }
+}
