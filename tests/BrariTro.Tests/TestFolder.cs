@@ -1,6 +1,10 @@
 using System;
 using System.IO;
 using System.Runtime.CompilerServices;
+using Xunit;
+
+// The program keeps its IDs and settings in singletons, so the tests run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace System.Runtime.CompilerServices
 {
