@@ -139,10 +139,11 @@ namespace BrariTro.Tests
     }
 
     /// <summary>
-    /// One key pair, made by the program's generator, for all tests.
+    /// Two key pairs, made by the program's generator, for all tests.
     /// </summary>
     internal static class Keys
     {
         internal static readonly KeyPair pair = new RSAKeyGenerator(2048).generateKeyPair();
+        internal static readonly KeyPair other = new RSAKeyGenerator(2048).generateKeyPair();
     }
 }

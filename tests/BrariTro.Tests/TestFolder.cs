@@ -29,6 +29,8 @@ namespace BrariTro.Tests
         {
             Directory.CreateDirectory(path);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", path);
+            // Mono keeps the registry that the messages read the Windows version from in files.
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(path, "registry"));
         }
     }
 }

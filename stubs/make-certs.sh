@@ -1,0 +1,26 @@
+#!/usr/bin/env bash
+# Stand-in identity server: makes a test CA and a certificate for localhost signed by it, in
+# stubs/IdentityServer/certs (kept out of git), and makes this machine trust the CA
+# (update-ca-certificates; with ca-certificates-mono installed, Mono's store takes it too).
+set -euo pipefail
+dir="$(cd "$(dirname "$0")" && pwd)/IdentityServer/certs"
+mkdir -p "$dir"
+cd "$dir"
+
+if [ ! -f localhost.crt ]; then
+  openssl req -x509 -newkey rsa:2048 -nodes -sha256 -days 3650 -keyout ca.key -out ca.crt \
+    -subj "/CN=Security stand-in test CA" \
+    -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
+  openssl req -newkey rsa:2048 -nodes -keyout localhost.key -out localhost.csr -subj "/CN=localhost" 2>/dev/null
+  printf 'subjectAltName=DNS:localhost\nbasicConstraints=CA:FALSE\nkeyUsage=digitalSignature,keyEncipherment\nextendedKeyUsage=serverAuth\n' > localhost.ext
+  openssl x509 -req -sha256 -days 825 -in localhost.csr -CA ca.crt -CAkey ca.key -CAcreateserial \
+    -extfile localhost.ext -out localhost.crt 2>/dev/null
+fi
+
+trusted=/usr/local/share/ca-certificates/security-stand-in-ca.crt
+if ! cmp -s ca.crt "$trusted"; then
+  sudo=""
+  [ "$(id -u)" -eq 0 ] || sudo=sudo
+  $sudo cp ca.crt "$trusted"
+  $sudo update-ca-certificates >/dev/null
+fi
