@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Stand-in identity server: makes a test CA and a certificate for localhost signed by it, in
 # stubs/IdentityServer/certs (kept out of git), and makes this machine trust the CA
-# (update-ca-certificates; with ca-certificates-mono installed, Mono's store takes it too).
+# (update-ca-certificates, and cert-sync for Mono's store).
 set -euo pipefail
 dir="$(cd "$(dirname "$0")" && pwd)/IdentityServer/certs"
 mkdir -p "$dir"
@@ -17,10 +17,14 @@ if [ ! -f localhost.crt ]; then
     -extfile localhost.ext -out localhost.crt 2>/dev/null
 fi
 
-trusted=/usr/local/share/ca-certificates/security-stand-in-ca.crt
-if ! cmp -s ca.crt "$trusted"; then
-  sudo=""
-  [ "$(id -u)" -eq 0 ] || sudo=sudo
+trusted=/usr/local/share/ca-certificates/security-stand-in-$(openssl x509 -in ca.crt -noout -hash).crt
+sudo=""
+[ "$(id -u)" -eq 0 ] || sudo=sudo
+if [ ! -f "$trusted" ]; then
   $sudo cp ca.crt "$trusted"
   $sudo update-ca-certificates >/dev/null
+fi
+# Mono's own store, for the program's tests under Mono.
+if command -v cert-sync >/dev/null 2>&1; then
+  $sudo cert-sync /etc/ssl/certs/ca-certificates.crt >/dev/null
 fi

@@ -20,6 +20,7 @@ namespace BrariTro.Model
         private List<MobileAuthAccount> disabledAccounts = new List<MobileAuthAccount>();
         private List<IdentityServer> servers = new List<IdentityServer>();
         private string deviceID;
+        private bool loaded;
 
         public static MobileAuthData getInstance()
         {
@@ -31,21 +32,27 @@ namespace BrariTro.Model
             return instance;
         }
 
+        internal MobileAuthData()
+        {
+        }
+
         private static string getFile()
         {
             return Path.Combine(InternalStorage.getFolder(), "MobileAuthData.json");
         }
 
         /// <summary>
-        /// Loads the IDs and servers from the file, replacing those in memory.
+        /// Reads the IDs and servers from the file the first time; after that the ones in memory,
+        /// which writeData saves, are the current ones.
         /// </summary>
         public void readData()
         {
             string file = getFile();
-            if (!File.Exists(file))
+            if (loaded || !File.Exists(file))
             {
                 return;
             }
+            loaded = true;
             Dictionary<string, object> data = new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(File.ReadAllText(file));
             deviceID = (string)data["deviceID"];
             servers = new List<IdentityServer>();

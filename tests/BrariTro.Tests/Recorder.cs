@@ -29,7 +29,7 @@ namespace BrariTro.Tests
         /// </summary>
         public object[] wait(string name)
         {
-            DateTime end = DateTime.Now.AddSeconds(60);
+            DateTime end = DateTime.Now.AddSeconds(30);
             lock (calls)
             {
                 while (true)

@@ -79,8 +79,9 @@ namespace BrariTro.Tests
 
             register("alice");
 
-            MobileAuthData.getInstance().readData();
-            MobileAuthAccount saved = MobileAuthData.getInstance().getAccount("alice", StandInServer.Host, server.Port);
+            MobileAuthData nextStart = new MobileAuthData();
+            nextStart.readData();
+            MobileAuthAccount saved = nextStart.getAccount("alice", StandInServer.Host, server.Port);
             Assert.Equal(1u, saved.getDeviceIndex());
             SecPrivateKeyRSA key = saved.decryptPrivateKey("password1");
             Assert.Equal(Keys.pair.getPrivate().getModulus(), key.getModulus());

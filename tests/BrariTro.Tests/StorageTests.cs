@@ -60,6 +60,8 @@ namespace BrariTro.Tests
             string deviceID = data.generateDeviceID();
             data.writeData();
 
+            // The next start of the program reads what this one wrote.
+            data = new MobileAuthData();
             data.readData();
             MobileAuthAccount read = data.getAccount("stored", "id.example.test", 8443);
             Assert.NotSame(stored, read);
