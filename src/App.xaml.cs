@@ -95,6 +95,14 @@ namespace BrariTro
 
 
 
+        /// <summary>
+        /// The trash row of the ID list in edit mode opens the disabled IDs.
+        /// </summary>
+        private void trashClicked(object sender, RoutedEventArgs e)
+        {
+            BrariTro.Tabs.ElleBexIDTab.AccountList.getInstance().clickedTrash();
+        }
+
         #region ISingleInstanceApp Members
 
         /// <summary>
@@ -126,17 +134,17 @@ namespace BrariTro
         private void tryToGetURL(string arg)
         {
             Uri uri;
-            // The whole argument is lowercased before parsing, so parseURL receives a lowercase
-            // path and query as well as scheme.
-            if (Uri.TryCreate(arg.ToLower(), UriKind.Absolute, out uri) &&
+            // Scheme and host are compared without regard to case; the query (password, codes,
+            // user ID, e-mail) is passed on as given.
+            if (Uri.TryCreate(arg, UriKind.Absolute, out uri) &&
                 String.Equals(uri.Scheme, UriScheme, StringComparison.OrdinalIgnoreCase))
             {
                 Log.write("Started with URL: " + uri.AbsoluteUri);
                 // The window is switched to tab 0, shown and activated before parsing, so the
                 // account is added while the window is visible.
                 MainView.getInstance().changeTab(0);
-                MainWindow.getInstance().Show();
-                MainWindow.getInstance().Activate();
+                BrariTro.MainWindow.getInstance().Show();
+                BrariTro.MainWindow.getInstance().Activate();
                 Log.write("Brought App to Foreground");
                 BrariTro.Tabs.ElleBexIDTab.AccountList.getInstance().parseURL(uri);
             }

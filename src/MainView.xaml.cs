@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Threading;
-using BrariTro.Utils;
 using BrariTro.Tabs.ElleBexIDTab;
 using BrariTro.Tabs.MoreTab;
 
@@ -16,6 +15,17 @@ namespace BrariTro
     /// </summary>
     public partial class MainView : UserControl
     {
+        /// <summary>
+        /// The tabs, in the order of tabView and of changeTab's index.
+        /// </summary>
+        public enum TAB
+        {
+            ELLEBEXID_TAB,
+            INTRODUCTION_TAB,
+            PORTAL_TAB,
+            MORE_TAB
+        }
+
         private static MainView instance;
 
         /// <summary>
@@ -85,6 +95,11 @@ namespace BrariTro
 
         private void onChange(object sender, SelectionChangedEventArgs e)
         {
+            // Selection changes of the lists inside the tabs bubble up to here as well.
+            if (e.OriginalSource != tabView)
+            {
+                return;
+            }
             tabView.Dispatcher.Invoke(delegate
             {
                 // Resets all four tabs to the plain look first. Without this, the previously
@@ -431,7 +446,7 @@ namespace BrariTro
             switch (tabView.SelectedIndex)
             {
                 case 0:
-                    ((BrariTro.Sources.Tabs.IToolbar)ElleBexIDContainer.getInstance().Container.Content).addClicked(sender, e);
+                    ((BrariTro.Sources.Tabs.IToolbar)ElleBexIDContainer.getInstance().Container.Content).rightToolbarItemClicked(sender, e);
 
                     break;
                 case 3:

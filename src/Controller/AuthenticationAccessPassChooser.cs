@@ -94,6 +94,7 @@ namespace BrariTro.Controller
                 Log.write("AuthenticationAccessPassChooser : verifyPassword assumedPrivateKey == null");
                 UIHelper.showStandardAlertWithTitle(SecLocString.getString("error"), SecLocString.getString("wrong_password"));
                 PasswordInput.getInstance().progress.Visibility = Visibility.Hidden;
+                CoverView.removeFromView(PasswordInput.getInstance().Content);
                 PasswordInput.getInstance().passwordBox.Password = "";
             }
         }

@@ -100,7 +100,7 @@ namespace BrariTro.Controller
         {
             server.setState(ResultCodeMsg.identityServerStateForResultCode(resultCode));
             this.didUpdateServerState();
-            if ((resultCode != BrariTro.Messages.ResultCodeMsg.ResultCode.kOk) && (showAlert))
+            if ((resultCode != BrariTro.Messages.ResultCodeMsg.ResultCode.kResultOK) && (showAlert))
             {
                 UIHelper.showStandardAlertWithTitle(ElleBexIDMessages.messagesTitleForResultCode(resultCode), ElleBexIDMessages.messageContentForResultCode(resultCode));
             }
@@ -139,7 +139,7 @@ namespace BrariTro.Controller
 
         public virtual void serverInfoResult(ElleBexIDApi elleBexIDApi, BrariTro.Messages.ResultCodeMsg.ResultCode resultCode, ServerInfoData serverInfo)
         {
-            if (resultCode == BrariTro.Messages.ResultCodeMsg.ResultCode.kOk)
+            if (resultCode == BrariTro.Messages.ResultCodeMsg.ResultCode.kResultOK)
             {
                 this.server.setState(IdentityServer.IdentityServerState.ServerStateAvailable);
                 // A successful reply without info keeps the name and versions stored earlier.

@@ -144,7 +144,7 @@ namespace BrariTro.Controller
         {
             Log.write("RegenerateKeyPairController handleResultCode: " + resultCode);
 
-            if (resultCode != ResultCodeMsg.ResultCode.kOk)
+            if (resultCode != ResultCodeMsg.ResultCode.kResultOK)
             {
                 if (showAlert)
                 {
@@ -188,7 +188,7 @@ namespace BrariTro.Controller
         {
             Log.write("RegenerateKeyPairController exchangePublicKeyResult: " + resultCode);
 
-            if (resultCode == ResultCodeMsg.ResultCode.kOk)
+            if (resultCode == ResultCodeMsg.ResultCode.kResultOK)
             {
                 // The key-pair view is put back in the container before saveKey updates its step
                 // icons.

@@ -508,7 +508,7 @@ namespace BrariTro.Controller
             Log.write("RegisterNewIdentityAssistant: Result code registerIdentityResult." + resultCode.ToString());
             handleResultCode(resultCode, false);
 
-            if (resultCode == ResultCodeMsg.ResultCode.kResultOk)
+            if (resultCode == ResultCodeMsg.ResultCode.kResultOK)
             {
                 if (deviceIndex == 0)
                 {
@@ -684,7 +684,7 @@ namespace BrariTro.Controller
         {
             Log.write("RestoreAssistant : Result code testUserIDResult." + resultCode.ToString());
 
-            if (resultCode == ResultCodeMsg.ResultCode.kResultOk)
+            if (resultCode == ResultCodeMsg.ResultCode.kResultOK)
             {
                 if (!restore)
                 {
@@ -1118,7 +1118,7 @@ namespace BrariTro.Controller
         public override void testRestorationCodeResult(ElleBexIDApi elleBexIDApi, ResultCodeMsg.ResultCode resultCode, bool codeCorrect, string pRestorationTransactionID, string ephRestoreCodeSentToEMailAddr, bool skipEmailOTP)
         {
             Log.write("RestoreAssitant : Result code receivedtestRestorationCodeResult." + resultCode.ToString());
-            if (resultCode == ResultCodeMsg.ResultCode.kResultOk)
+            if (resultCode == ResultCodeMsg.ResultCode.kResultOK)
             {
                 this.restorationCodeVerified = codeCorrect;
 
@@ -1258,9 +1258,9 @@ namespace BrariTro.Controller
         /// </summary>
         public override void handleError(SecPKIServerAPI pkiServerAPI, string errorTitle, string message)
         {
-            Log.write("HandleError in RegisterNewIdentityAssistant for currenttask=" + pkiServerAPI.getCurrentTask() + ": " + errorTitle + " - " + message);
+            Log.write("HandleError in RegisterNewIdentityAssistant for currenttask=" + ((ElleBexIDApi)pkiServerAPI).getCurrentTask() + ": " + errorTitle + " - " + message);
 
-            ElleBexIDApi.ElleBexIDTask task = pkiServerAPI.getCurrentTask();
+            ElleBexIDApi.ElleBexIDTask task = ((ElleBexIDApi)pkiServerAPI).getCurrentTask();
 
             switch (task)
             {

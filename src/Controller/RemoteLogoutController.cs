@@ -155,7 +155,7 @@ namespace BrariTro.Controller
 
         public override void getIDsWithOpenPortalSessionsResult(ElleBexIDApi api, ResultCodeMsg.ResultCode resultCode, String[] elleBexIDsWithOpenPortalSessions)
         {
-            if (resultCode == ResultCodeMsg.ResultCode.kResultOk)
+            if (resultCode == ResultCodeMsg.ResultCode.kResultOK)
             {
                 for (int i = 0 ; i < elleBexIDsWithOpenPortalSessions.Length; i++)
                 {
@@ -259,7 +259,7 @@ namespace BrariTro.Controller
 
         public override void getPortalSessionsResult(ElleBexIDApi api, ResultCodeMsg.ResultCode resultCode, ElleBexIDSession[] sessions)
         {
-            if (resultCode == ResultCodeMsg.ResultCode.kResultOk)
+            if (resultCode == ResultCodeMsg.ResultCode.kResultOK)
             {
                 // A fresh list per result, so the list is rebuilt from each server reply.
                 activeSessions = new List<Object>();

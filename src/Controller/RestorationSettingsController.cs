@@ -66,7 +66,7 @@ namespace BrariTro.Controller
 
         public void verifyPassword(String pass)
         {
-            CryptoLib.SecPrivateKeyRSA sprivKey = identity.decryptPrivateKey(pass);
+            BrariTro.CoreClasses.Cryptography.CryptoLib.SecPrivateKeyRSA sprivKey = identity.decryptPrivateKey(pass);
             this.password = pass;
             this.privateKey = sprivKey;
 
@@ -105,7 +105,7 @@ namespace BrariTro.Controller
         public override void getRestorationCodeResult(ElleBexIDApi api, ResultCodeMsg.ResultCode resultCode, String restorationCode)
         {
             Log.write("RestorationSettingsController getRestorationCodeResult: " + resultCode.ToString());
-            if (resultCode == ResultCodeMsg.ResultCode.kResultOk)
+            if (resultCode == ResultCodeMsg.ResultCode.kResultOK)
             {
                 container.Dispatcher.Invoke(new Action(() =>
                 {
@@ -170,7 +170,7 @@ namespace BrariTro.Controller
             // A reply means the server answered, so it is marked available before the result code
             // is examined.
             server.setState(IdentityServer.IdentityServerState.ServerStateAvailable);
-            if (resultCode == ResultCodeMsg.ResultCode.kResultOk)
+            if (resultCode == ResultCodeMsg.ResultCode.kResultOK)
             {
                 // On success, a null code means restoration was turned off and a code means it was
                 // turned on.

@@ -1,7 +1,6 @@
 using BrariTro.Controller;
 using BrariTro.GUI;
 using BrariTro.Sources.Tabs;
-using BrariTro.Tabs.RegisterNewID;
 using System;
 using System.Windows;
 using System.Windows.Input;

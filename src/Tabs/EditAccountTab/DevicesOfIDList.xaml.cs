@@ -1,5 +1,4 @@
 using BrariTro.Controller;
-using BrariTro.Exceptions;
 using BrariTro.GUI;
 using BrariTro.Model;
 using BrariTro.Sources.Tabs;

@@ -1,6 +1,5 @@
 using BrariTro.Controller;
 using BrariTro.GUI;
-using BrariTro.Sources.Helper;
 using BrariTro.Sources.Tabs;
 using System.Windows;
 using System.Windows.Controls;

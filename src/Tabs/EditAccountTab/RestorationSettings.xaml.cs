@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using BrariTro.Controller;
-using BrariTro.Exceptions;
 using BrariTro.GUI;
 using BrariTro.Model;
 using BrariTro.Sources.Tabs;

@@ -381,7 +381,11 @@ namespace BrariTro.Tabs.ElleBexIDTab
               customMessageBox.setTitle(SecLocString.getString("ellebexid_locked"));
               customMessageBox.setText(string.Format(SecLocString.getString("ellebexid_message_content_remoteidentitystate_locked"), account.userID));
               customMessageBox.addOKButton();
-              customMessageBox.addButton(SecLocString.getString("common_button_newkeypair"), createNewKeypair);
+              customMessageBox.addButton(SecLocString.getString("common_button_newkeypair"), (sender, e) =>
+              {
+                 Application.Current.MainWindow.Height = 544.0;
+                 new RegenerateKeypairController(account).showRegenerateKeyPair(this._container);
+              });
               customMessageBox.setStandardIcon();
               customMessageBox.ShowDialog();
               return;

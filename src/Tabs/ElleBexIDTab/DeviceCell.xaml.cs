@@ -1,4 +1,5 @@
 using BrariTro.Controller;
+using BrariTro.CoreClasses.ASN._1;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -14,6 +15,8 @@ namespace BrariTro.Tabs.ElleBexIDTab
         public DeviceCell()
         {
             InitializeComponent();
+            // The controller reads the index of the device as an int.
+            DataContextChanged += (sender, e) => indexLabel.Content = (e.NewValue as MobileDevice)?.getDeviceIndex().intValue();
         }
 
         private void deleteClicked(object sender, RoutedEventArgs e)

@@ -33,6 +33,15 @@ namespace BrariTro.Tabs.ElleBexIDTab
         public const int ENTER_PASS_SHOW_SESSIONS = 9;
 
         /// <summary>
+        /// The modes as the controllers that ask for a password name them.
+        /// </summary>
+        public const int ASK_FOR_OLD_PASSWORD = ENTER_OLD_PASS_CHANGE;
+        public const int ASK_FOR_NEW_PASSWORD = ENTER_NEW_PASS_CHANGE;
+        public const int ASK_FOR_REPEATED_NEW_PASSWORD = ENTER_NEW_PASS_2_CHANGE;
+        public const int ASK_FOR_PERSONAL_DATA_ACCESS = ENTER_PASS_CHANGE_PERSONAL_DATA;
+        public const int ASK_FOR_SHOW_MOBILEDEVICE = ENTER_PASS_DEVICES;
+
+        /// <summary>
         /// Holds the most recently constructed PasswordInput. getInstance returns null until one
         /// has been built.
         /// </summary>

@@ -1,4 +1,5 @@
 using BrariTro.Controller;
+using BrariTro.CoreClasses.ASN._1;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -12,6 +13,8 @@ namespace BrariTro.Tabs.ElleBexIDTab
         public ThisDeviceID()
         {
             this.InitializeComponent();
+            // The controller reads the index of the device as an int.
+            DataContextChanged += (sender, e) => indexLabel.Content = (e.NewValue as MobileDevice)?.getDeviceIndex().intValue();
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace BrariTro.Tabs.MoreTab.Options
             // when it is hidden.
             if((bool)e.NewValue == true)
             {
-                UIHelper.getAllSideViews().setLeftButtonModal(true, SecLocString.getString("back"));
+                MainView.getInstance().showNegativeButton(true, SecLocString.getString("back"));
             }
         }
 

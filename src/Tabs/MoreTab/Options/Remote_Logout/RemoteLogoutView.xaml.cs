@@ -1,5 +1,4 @@
 using Microsoft.Win32;
-using BrariTro.Tabs.scanTab;
 using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Web.Script.Serialization;
