@@ -16,9 +16,9 @@ namespace BrariTro {
         
         public PortalTab() {
             InitializeComponent();
-            // Step 1 matches the image set in the XAML. The text is filled in only once an arrow
-            // is clicked.
+            // Step 1 matches the image set in the XAML.
             step = 1;
+            text.Text = textForStep(step);
         }
 
         private void Button_Click(object sender, RoutedEventArgs e) {

@@ -65,7 +65,8 @@ namespace BrariTro
 
         private void stopVideo(Object sender, EventArgs e)
         {
-            player.Close();
+            // No player exists when the video was opened in the browser.
+            player?.Close();
         }
     }
 }

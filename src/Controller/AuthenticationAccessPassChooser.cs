@@ -92,10 +92,7 @@ namespace BrariTro.Controller
             else
             {
                 Log.write("AuthenticationAccessPassChooser : verifyPassword assumedPrivateKey == null");
-                UIHelper.showStandardAlertWithTitle(SecLocString.getString("error"), SecLocString.getString("wrong_password"));
-                PasswordInput.getInstance().progress.Visibility = Visibility.Hidden;
-                CoverView.removeFromView(PasswordInput.getInstance().Content);
-                PasswordInput.getInstance().passwordBox.Password = "";
+                showWrongPassword();
             }
         }
 

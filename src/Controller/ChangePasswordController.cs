@@ -85,11 +85,7 @@ namespace BrariTro.Controller
             else
             {
                 Log.write("ChangePasswordController : verifyPassword assumedPrivateKey == null");
-                UIHelper.showStandardAlertWithTitle(SecLocString.getString("error"), SecLocString.getString("wrong_password"));
-                // Hides the progress indicator and clears the box so the user can retry on the
-                // same view.
-                PasswordInput.getInstance().progress.Visibility = Visibility.Hidden;
-                PasswordInput.getInstance().passwordBox.Password = "";
+                showWrongPassword();
             }
         }
         /// <summary>

@@ -69,9 +69,7 @@ namespace BrariTro.Controller
             else
             {
                 Log.write("DevicesOfIDController : verifyPassword assumedPrivateKey == null");
-                UIHelper.showStandardAlertWithTitle(SecLocString.getString("error"), SecLocString.getString("wrong_password"));
-                PasswordInput.getInstance().progress.Visibility = Visibility.Hidden;
-                PasswordInput.getInstance().passwordBox.Password = "";
+                showWrongPassword();
             }
         }
         /// <summary>

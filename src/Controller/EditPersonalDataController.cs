@@ -86,13 +86,19 @@ namespace BrariTro.Controller
             });
         }
         /// <summary>
-        /// The decrypted key goes straight into the personal-data request. A rejected key comes
+        /// A password that does not open the key is refused here. Otherwise the decrypted key goes
+        /// straight into the personal-data request. A rejected key comes
         /// back through authenticationFailedWithResult, which the base class routes to
         /// privateKeyVerifiedWithResult for this task.
         /// </summary>
         public void verifyPassword(string thePassword)
         {
             privateKey = identity.decryptPrivateKey(thePassword);
+            if (privateKey == null)
+            {
+                showWrongPassword();
+                return;
+            }
             serverAPI = newServerAPIForIdentity(identity);
             serverAPI.setPrivateKey(privateKey);
             serverAPI.getUserDataForIdentity(identity);

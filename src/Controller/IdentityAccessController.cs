@@ -251,6 +251,21 @@ namespace BrariTro.Controller
         }
 
         /// <summary>
+        /// The password did not open the key: says so, and lets the user type it again.
+        /// </summary>
+        protected void showWrongPassword()
+        {
+            UIHelper.showStandardAlertWithTitle(SecLocString.getString("error"), SecLocString.getString("wrong_password"));
+            PasswordInput passwordInput = PasswordInput.getInstance();
+            passwordInput.Dispatcher.Invoke(() =>
+            {
+                passwordInput.progress.Visibility = Visibility.Hidden;
+                GUI.CoverView.removeFromView(passwordInput.Content);
+                passwordInput.passwordBox.Password = "";
+            });
+        }
+
+        /// <summary>
         /// Restores the view captured when the flow started, on the UI thread.
         /// </summary>
         public virtual void closePasswordInput()

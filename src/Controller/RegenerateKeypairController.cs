@@ -72,6 +72,7 @@ namespace BrariTro.Controller
             else
             {
                 this.serverAPI = null;
+                showWrongPassword();
             }
         }
 

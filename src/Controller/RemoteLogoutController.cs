@@ -144,6 +144,11 @@ namespace BrariTro.Controller
 				    identity = serverDict.First().Value[0];
 				    newServerAPIForIdentity(identity).getIDsWithOpenPortalSessions();
                 }
+                else
+                {
+                    // With no IDs there is no server to ask, and the list says so at once.
+                    askNextServer();
+                }
             }
         }
 
@@ -235,6 +240,11 @@ namespace BrariTro.Controller
         {
             // The decrypted key is kept in privateKey for the later close requests.
             privateKey = identity.decryptPrivateKey(thePassword);
+            if (privateKey == null)
+            {
+                showWrongPassword();
+                return;
+            }
             serverAPI = newServerAPIForIdentity(identity);
             serverAPI.setPrivateKey(privateKey);
             serverAPI.verifyPrivateKeyOfIdentity(identity);
@@ -321,7 +331,7 @@ namespace BrariTro.Controller
 
         bool idAlreadyInList(ElleBexIDSession session)
         {
-            foreach (ElleBexIDSession s in activeSessions)
+            foreach (ElleBexIDSession s in activeSessions.OfType<ElleBexIDSession>())
             {
                 if (session.getElleBexID().Equals(s.getElleBexID()))
                 {

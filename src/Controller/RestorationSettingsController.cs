@@ -70,7 +70,7 @@ namespace BrariTro.Controller
             this.password = pass;
             this.privateKey = sprivKey;
 
-            // With a null key no request is sent and serverAPI is cleared.
+            // With a null key no request is sent, serverAPI is cleared and the password asked again.
             if (sprivKey != null)
             {
                 serverAPI = newServerAPIForIdentity(identity);
@@ -81,6 +81,7 @@ namespace BrariTro.Controller
             else
             {
                 serverAPI = null;
+                showWrongPassword();
             }
         }
 

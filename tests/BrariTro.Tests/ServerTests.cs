@@ -1,10 +1,17 @@
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading.Tasks;
 using System.Net.Http;
 using BrariTro.CoreClasses.ASN._1;
 using BrariTro.CoreClasses.Cryptography.CryptoLib;
 using BrariTro.Messages;
 using BrariTro.Model;
 using BrariTro.Network;
+using BrariTro.Storage;
 using Xunit;
 
 namespace BrariTro.Tests
@@ -260,6 +267,45 @@ namespace BrariTro.Tests
             // Without a key the program answers the challenge anonymously.
             api(identity, null).verifyPrivateKeyOfIdentity(identity);
             Assert.Equal(ResultCodeMsg.ResultCode.kResultAnonymousIdentity, recorder.waitCode("privateKeyVerificationResult"));
+        }
+        [Fact]
+        public void ProxySettingsCarryTheRequests()
+        {
+            // A proxy that notes the CONNECT it is asked for, and refuses it.
+            TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
+            proxy.Start();
+            BlockingCollection<string> connects = new BlockingCollection<string>();
+            Task.Run(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using (TcpClient client = proxy.AcceptTcpClient())
+                        {
+                            connects.Add(new StreamReader(client.GetStream(), Encoding.ASCII).ReadLine());
+                        }
+                    }
+                }
+                catch (SocketException)
+                {
+                }
+            });
+            InternalStorage.getInstance().setProxySettings(2, "127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port, null, null);
+            try
+            {
+                ElleBexIDApi serverAPI = new ElleBexIDApi("id.example.test", 8443);
+                serverAPI.setListener(recorder);
+                serverAPI.getServerInfo();
+                string connect;
+                Assert.True(connects.TryTake(out connect, 30000));
+                Assert.Equal("CONNECT id.example.test:8443 HTTP/1.1", connect);
+            }
+            finally
+            {
+                InternalStorage.getInstance().setProxySettings(0, null, 0, null, null);
+                proxy.Stop();
+            }
         }
     }
 }
