@@ -9,7 +9,7 @@ cd "$dir"
 
 if [ ! -f localhost.crt ]; then
   openssl req -x509 -newkey rsa:2048 -nodes -sha256 -days 3650 -keyout ca.key -out ca.crt \
-    -subj "/CN=Security stand-in test CA" \
+    -subj "/CN=Security stand-in test CA $(date +%s%N)" \
     -addext "basicConstraints=critical,CA:TRUE" -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
   openssl req -newkey rsa:2048 -nodes -keyout localhost.key -out localhost.csr -subj "/CN=localhost" 2>/dev/null
   printf 'subjectAltName=DNS:localhost\nbasicConstraints=CA:FALSE\nkeyUsage=digitalSignature,keyEncipherment\nextendedKeyUsage=serverAuth\n' > localhost.ext
@@ -17,7 +17,7 @@ if [ ! -f localhost.crt ]; then
     -extfile localhost.ext -out localhost.crt 2>/dev/null
 fi
 
-trusted=/usr/local/share/ca-certificates/security-stand-in-$(openssl x509 -in ca.crt -noout -hash).crt
+trusted=/usr/local/share/ca-certificates/security-stand-in-$(openssl x509 -in ca.crt -noout -fingerprint -sha1 | cut -d= -f2 | tr -d :).crt
 sudo=""
 [ "$(id -u)" -eq 0 ] || sudo=sudo
 if [ ! -f "$trusted" ]; then
