@@ -154,6 +154,9 @@ namespace BrariTro.Tests
             Assert.Equal(OK, read[0]);
             PersonalUserData data = (PersonalUserData)read[1];
             Assert.Null(data.getEmailAddress());
+            // Restoration needs the e-mail address first.
+            api(identity, Keys.pair.getPrivate()).enableRestorationForIdentity(identity, true);
+            Assert.Equal(ResultCodeMsg.ResultCode.kResultEMailAddressMissing, recorder.waitCode("enableRestorationResult"));
 
             data.setEmailAddress("dora@example.test");
             api(identity, Keys.pair.getPrivate()).saveUserData(data, identity);
