@@ -274,7 +274,7 @@ namespace BrariTro.Tests
         [Fact]
         public void ProxySettingsCarryTheRequests()
         {
-            // A proxy that notes the CONNECT it is asked for, and refuses it.
+            // A proxy that notes each CONNECT it is asked for, and refuses it.
             TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
             proxy.Start();
             BlockingCollection<string> connects = new BlockingCollection<string>();
@@ -303,6 +303,10 @@ namespace BrariTro.Tests
                 string connect;
                 Assert.True(connects.TryTake(out connect, 30000));
                 Assert.Equal("CONNECT id.example.test:8443 HTTP/1.1", connect);
+                // Refused, the same message goes to the socket, through the proxy too.
+                Assert.True(connects.TryTake(out connect, 30000));
+                Assert.StartsWith("CONNECT ", connect);
+                Assert.Contains("id.example.test:8443", connect);
             }
             finally
             {
