@@ -33,7 +33,6 @@ sealed class Request
 
     static int Enumerated(AsnReader reader) => (int)new BigInteger(reader.ReadEnumeratedBytes().Span, isBigEndian: true);
 
-    public int Count => items.Count;
     public BigInteger Int(int i) => At(i).ReadInteger();
     public string Utf8(int i) => At(i).ReadCharacterString(UniversalTagNumber.UTF8String);
     public byte[] Octets(int i) => At(i).ReadOctetString();
