@@ -141,6 +141,24 @@ namespace BrariTro.Controller
             this.container.Dispatcher.Invoke(() =>
             {
                 sessionId = session.getSessionID();
+                this.serverName = session.getServerName();
+                this.serverURL = session.getServerAddress();
+                this.sessionDate = DateTime.Now;
+
+                // The placeholder text also passes through the trimming below.
+                if (serverURL == null || serverURL.Equals(""))
+                {
+                    this.serverURL = SecLocString.getString("unknown_server");
+                }
+
+                serverURL = serverURL.Replace("https://", "");
+                serverURL = serverURL.Replace("http://", "");
+                // Remove trailing '/'
+                if (serverURL.EndsWith("/"))
+                {
+                    serverURL = serverURL.Remove(serverURL.Length - 1);
+                }
+
                 if (!session.isShowAccessPassIcons())
                 {
                     Log.write("Showing Transaction without Access Passes");
@@ -164,16 +182,6 @@ namespace BrariTro.Controller
                     Log.write("Showing Transaction with Access Passes");
                     chooser = new TicketChoose();
                     this.numberOfAuthentcationAttempts = AuthenticationAccessPassChooser.MAX_TICKET_ATTEMPTS;
-                    this.serverName = session.getServerName();
-                    this.serverURL = session.getServerAddress();
-                    this.sessionDate = DateTime.Now;
-
-                    // The placeholder text also passes through the trimming below.
-                    if (serverURL == null || serverURL.Equals(""))
-                    {
-                        this.serverURL = SecLocString.getString("unknown_server");
-                    }
-
                     // Next(4) gives 0 to 3. The pass icon goes into that slot and the other icons
                     // fill the remaining slots in order. For index 2 the slots are other 1, other
                     // 2, pass, other 3.
@@ -198,13 +206,6 @@ namespace BrariTro.Controller
 
                     ((TicketChoose)chooser).showPasses(passButtons);
 
-                    serverURL = serverURL.Replace("https://", "");
-                    serverURL = serverURL.Replace("http://", "");
-                    // Remove trailing '/'
-                    if (serverURL.EndsWith("/"))
-                    {
-                        serverURL = serverURL.Remove(serverURL.Length - 1);
-                    }
                     ((TicketChoose)chooser).userField.Content = this.serverURL;
                 }
                 this.container.Content = chooser;
