@@ -143,14 +143,13 @@ namespace BrariTro.Controller
                     {
                         showAlert = false;
                     }
-                    // This device no longer belongs to the account. The account is disabled,
-                    // removed from the list and the list is refreshed, and this alert replaces the
-                    // generic one.
+                    // This device no longer belongs to the account. The account is disabled, so
+                    // it shows among the disabled IDs, the list is refreshed, and this alert
+                    // replaces the generic one.
                     if (resultCode == ResultCodeMsg.ResultCode.kResultUserIDNotFound)
                     {
                         UIHelper.showStandardAlertWithTitle(SecLocString.getString("_device_no_longer_belongs_to_id_title"), SecLocString.getString("_device_no_longer_belongs_to_id_and_disabled"));
                         MobileAuthData.getInstance().disableIdentity(identity);
-                        MobileAuthData.getInstance().removeDisableIdentity(identity);
                         ElleBexIDContainer.getInstance().refresh();
                         showAlert = false;
                     }
