@@ -319,6 +319,8 @@ namespace BrariTro.Tabs.ElleBexIDTab
               string[] keyValue = parameter.Split('=');
               if (keyValue != null && keyValue.Length == 2)
               {
+                 // Keys are compared without regard to case; values keep theirs.
+                 keyValue[0] = keyValue[0].ToLower();
                  if (keyValue[0].Equals("ellebexid"))
                     ellebexid = keyValue[1];
                  else if (keyValue[0].Equals("idserverurl"))
