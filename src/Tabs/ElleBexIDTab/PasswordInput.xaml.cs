@@ -268,7 +268,10 @@ namespace BrariTro.Tabs.ElleBexIDTab
                     }
                 case ENTER_PASS_CHANGE_KEY_PAIR:
                     {
-                        EditAccountOverview.getInstance().backFromRegenerate(false);
+                        if (RegenerateKeypairController.getInstance() != null)
+                        {
+                            RegenerateKeypairController.getInstance().backClicked();
+                        }
                         break;
                     }
                 case ENTER_OLD_PASS_CHANGE:
