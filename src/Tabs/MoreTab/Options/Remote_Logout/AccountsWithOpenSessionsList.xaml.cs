@@ -47,6 +47,7 @@ namespace BrariTro.Tabs.MoreTab.Options.Remote_Logout
             {
                 MainView.getInstance().showNegativeButton(true, SecLocString.getString("back"));
                 MainView.getInstance().setTitle(SecLocString.getString("more_remote_logout"));
+                MainView.getInstance().showPositiveButton(false, false);
             }
         }
     }

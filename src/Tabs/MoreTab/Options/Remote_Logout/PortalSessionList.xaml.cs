@@ -51,6 +51,8 @@ namespace BrariTro.Tabs.MoreTab.Options.Remote_Logout
             if ((bool)e.NewValue)
             {
                 MainView.getInstance().showNegativeButton(true, SecLocString.getString("back"));
+                MainView.getInstance().showPositiveButton(false, false);
+                MainView.getInstance().setTitle(SecLocString.getString("more_remote_logout"));
             }
         }
     }
