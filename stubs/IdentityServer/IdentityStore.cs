@@ -73,9 +73,10 @@ sealed class IdentityStore
     readonly Dictionary<string, Challenge> challenges = new();
     long nextSignInId = 1000;
 
-    public byte[] Handle(byte[] gzipped)
+    public byte[] Handle(byte[] gzipped, string ip)
     {
         Request request = Request.Parse(gzipped);
+        request.Ip = ip;
         lock (this)
             return Dispatch(request).Encode();
     }
@@ -290,7 +291,7 @@ sealed class IdentityStore
             var device = new Device
             {
                 Index = user.NextIndex++, Name = r.OptUtf8(10025) ?? "", Type = r.Enumerated(3),
-                Ip = "127.0.0.1", Created = DateTime.UtcNow, N = n, E = e, KeyId = (int)r.Int(2), DeviceHash = r.Octets(7)
+                Ip = r.Ip, Created = DateTime.UtcNow, N = n, E = e, KeyId = (int)r.Int(2), DeviceHash = r.Octets(7)
             };
             user.Devices.Add(device);
             var reply = new Reply(MessageTypeID.kRegisterDeviceResultMsg, rcOK);
@@ -478,7 +479,7 @@ sealed class IdentityStore
             return users.TryGetValue(userId, out User user) ? user.SignIns.Find(s => s.Id == id)?.State : null;
     }
 
-    public object NewSession(string userId, string service, string browser)
+    public object NewSession(string userId, string service, string browser, string ip)
     {
         lock (this)
         {
@@ -486,7 +487,7 @@ sealed class IdentityStore
                 return null;
             var session = new PortalSession
             {
-                Id = NewCode(12), Service = service, Browser = browser ?? "Browser", Ip = "127.0.0.1", Country = "Local",
+                Id = NewCode(12), Service = service, Browser = browser ?? "Browser", Ip = ip, Country = "Local",
                 LastUse = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds()
             };
             user.Sessions.Add(session);

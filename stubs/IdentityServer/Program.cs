@@ -21,7 +21,7 @@ app.MapPost("/ElleBexAppApi", async (HttpRequest request, HttpResponse response)
 {
     var body = new MemoryStream();
     await request.Body.CopyToAsync(body);
-    byte[] reply = store.Handle(body.ToArray());
+    byte[] reply = store.Handle(body.ToArray(), request.HttpContext.Connection.RemoteIpAddress?.ToString());
     response.ContentType = request.ContentType;
     await response.Body.WriteAsync(reply);
 });
@@ -30,8 +30,8 @@ app.MapPost("/portal/signin", (string user, string service, bool? showIcons, str
     store.NewSignIn(user, service, showIcons ?? true, message, metaInfo) is { } signIn ? Results.Ok(signIn) : Results.NotFound());
 app.MapGet("/portal/signin/{id}", (long id, string user) =>
     store.SignInState(user, id) is { } state ? Results.Ok(new { state }) : Results.NotFound());
-app.MapPost("/portal/session", (string user, string service, string browser) =>
-    store.NewSession(user, service, browser) is { } session ? Results.Ok(session) : Results.NotFound());
+app.MapPost("/portal/session", (string user, string service, string browser, HttpContext context) =>
+    store.NewSession(user, service, browser, context.Connection.RemoteIpAddress?.ToString()) is { } session ? Results.Ok(session) : Results.NotFound());
 app.MapGet("/portal/sessions", (string user) => store.Sessions(user) is { } sessions ? Results.Ok(sessions) : Results.NotFound());
 app.MapGet("/portal/mail", (string user) => store.MailCode(user) is { } code ? Results.Ok(new { code }) : Results.NotFound());
 

@@ -13,6 +13,7 @@ namespace IdentityServerStandIn;
 sealed class Request
 {
     public int Type;
+    public string Ip;
     readonly List<ReadOnlyMemory<byte>> items = new();
 
     public static Request Parse(byte[] gzipped)
