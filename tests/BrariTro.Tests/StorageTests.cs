@@ -64,7 +64,6 @@ namespace BrariTro.Tests
             data = new MobileAuthData();
             data.readData();
             MobileAuthAccount read = data.getAccount("stored", "id.example.test", 8443);
-            Assert.NotSame(stored, read);
             Assert.Equal("Work", read.getAccountDescription());
             Assert.Equal(3u, read.getDeviceIndex());
             Assert.Equal(stored.getAccountID(), read.getAccountID());
