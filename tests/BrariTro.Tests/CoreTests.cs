@@ -5,6 +5,7 @@ using BrariTro.CoreClasses.ASN._1;
 using BrariTro.CoreClasses.Cryptography;
 using BrariTro.CoreClasses.Cryptography.CryptoLib;
 using BrariTro.CoreClasses.Cryptography.PKCS;
+using BrariTro.CoreClasses.X509;
 using BrariTro.Messages;
 using BrariTro.Messages.ChallengeResponse;
 using BrariTro.Network;
@@ -104,6 +105,31 @@ namespace BrariTro.Tests
             // GeneralizedTime with seconds, and a time with a UTC offset.
             Assert.Equal(new DateTime(2051, 1, 2, 3, 4, 5), new ASNTime(Encoding.ASCII.GetBytes("20510102030405Z"), true).getTime());
             Assert.Equal(new DateTime(2026, 1, 2, 3, 4, 5), new ASNTime(Encoding.ASCII.GetBytes("260102030405+0130"), false).getTime());
+        }
+
+        [Fact]
+        public void PssCertificateHashesWhatWasSigned()
+        {
+            // Self-signed with RSASSA-PSS and SHA-256 by openssl; its country is a PrintableString.
+            byte[] der = Convert.FromBase64String(
+                "MIICmDCCAdKgAwIBAgIUbk2NfwNigiq8oPHGz02gSEJ0zr8wPAYJKoZIhvcNAQEKMC+gDzANBglghkgBZQMEAgEFAKEcMBoG" +
+                "CSqGSIb3DQEBCDANBglghkgBZQMEAgEFADAvMQswCQYDVQQGEwJERTENMAsGA1UECgwEVGVzdDERMA8GA1UEAwwIcHNzLnRl" +
+                "c3QwHhcNMjYxMjEzMjEyNDA1WhcNMjYxMjIzMjEyNDA1WjAvMQswCQYDVQQGEwJERTENMAsGA1UECgwEVGVzdDERMA8GA1UE" +
+                "AwwIcHNzLnRlc3QwgZ8wDQYJKoZIhvcNAQEBBQADgY0AMIGJAoGBANJSflN3+IW1FyeJR9C8PoP6vR9mgQjdB3nNJGmdrSyo" +
+                "BVBbJO0wwyUQfvmmQnrSzaUM7fARLPvE5bN4UFjpZEWtnjaJLiaeDVWvV8xfoHGG1GsBWUrBOewJi6yM6jcqFKVDFUcuOUzH" +
+                "czRBQcdVw1OhLFypXyf9BKrnYbJMBBwtAgMBAAGjUzBRMB0GA1UdDgQWBBTV3IcvfQysRKGpg2kMLnLLzqqhgDAfBgNVHSME" +
+                "GDAWgBTV3IcvfQysRKGpg2kMLnLLzqqhgDAPBgNVHRMBAf8EBTADAQH/MDwGCSqGSIb3DQEBCjAvoA8wDQYJYIZIAWUDBAIB" +
+                "BQChHDAaBgkqhkiG9w0BAQgwDQYJYIZIAWUDBAIBBQADgYEAZGYVhkJ730fFKEmK0cV6AW3/L8AuV9MevoOMy/t+sJ+X0PgX" +
+                "7oaVWLeBUMjs5156i3d/MwbNZQIDhlu8XbbNcFdXcrVNy2LBEpRE0fiSzvxghhUz95vSAIGYw/ShMhnhU3pO7QZE8Q9UYmD0" +
+                "SG8YtbR3OyxXJud83EUXOP9bbJ0=");
+            X509Certificate certificate = new X509Certificate(der);
+            Assert.Equal("pss.test", certificate.getSubject().getCommonName());
+            SecSHA256 sha = new SecSHA256();
+            sha.update(der, 4, 470);
+            Assert.Equal(sha.digest(), certificate.getToBeSignedHash());
+
+            // A name without common name, organization or country hashes as well.
+            Assert.Equal(new Name().GetHashCode(), new Name().GetHashCode());
         }
 
         [Fact]

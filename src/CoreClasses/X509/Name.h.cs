@@ -620,7 +620,8 @@ namespace BrariTro.CoreClasses.X509{
 		}
 
 		/// <summary>
-		/// The hash takes the common name, or else the organization name, or else the country name.
+		/// The hash takes the common name, or else the organization name, or else the country name;
+		/// a name with none of them hashes no text.
 		/// It uses the first four SHA-1 digest bytes, read big-endian, as the int.
 		/// </summary>
 		public override int GetHashCode(){
@@ -629,7 +630,7 @@ namespace BrariTro.CoreClasses.X509{
 				hash.update(Encoding.UTF8.GetBytes(getCommonName()));
 			}else if(getOrganizationName()!=null){
 				hash.update(Encoding.UTF8.GetBytes(getOrganizationName()));
-			}else{
+			}else if(getCountryName()!=null){
 				hash.update(Encoding.UTF8.GetBytes(getCountryName()));
 			}
 			byte[] digest=hash.digest();

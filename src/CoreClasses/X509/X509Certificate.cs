@@ -25,6 +25,7 @@ namespace BrariTro.CoreClasses.X509
         private ASNObjectIdentifier signatureInTbsAlg;
         private bool insertNullAfterSigHashInTbsAlgOid;
         private RsaSsaPssParams rsaSsaPssParamsInTbs;
+        private AlgorithmIdentifier pssAlgorithmInTbs;
         private ASNObjectIdentifier publicKeyAlgorithmOID;
         private ASNObject publicKeyAlgorithmParams;
         private Name subject;
@@ -119,10 +120,11 @@ namespace BrariTro.CoreClasses.X509
             signatureInTbsAlg = signatureAlgorithmInTbsPos.getAlgorithmIdentifier();
             // Records whether the TBS AlgorithmIdentifier carried parameters beyond the OID.
             insertNullAfterSigHashInTbsAlgOid = signatureAlgorithmInTbsPos.size() > 1;
-            // RSASSA-PSS parameters are kept from the TBS copy. The outer signature algorithm is
-            // checked against this below.
+            // RSASSA-PSS parameters are kept from the TBS copy, and the algorithm as it was signed.
+            // The outer signature algorithm is checked against this below.
             if (signatureInTbsAlg.isEqual(ASNObjectIdentifier.RSASSA_PSS))
             {
+                pssAlgorithmInTbs = signatureAlgorithmInTbsPos;
                 rsaSsaPssParamsInTbs = new RsaSsaPssParams((ASNSequenceOrSet)signatureAlgorithmInTbsPos.getParameters(), (ASNObjectIdentifier)null);
             }
             ASNSequenceOrSet issuerPos = (ASNSequenceOrSet)tbsCert.getComponentAt(n++);
@@ -231,12 +233,18 @@ namespace BrariTro.CoreClasses.X509
             insertNullAfterSigHashAlgOid = signatureAlgorithmPos.size() > 1;
 
             // PSS in the outer algorithm is accepted only if the TBS algorithm also carried PSS
-            // parameters. Only SHA-1 and SHA-256 RSA signatures set hashAlgorithm, and anything
-            // else throws.
+            // parameters, whose hash is then used. Only SHA-1 and SHA-256 set hashAlgorithm, and
+            // anything else throws.
             if (signatureAlgOid.isEqual(ASNObjectIdentifier.RSASSA_PSS))
             {
                 if (rsaSsaPssParamsInTbs == null)
                     throw new System.FormatException("Found RSA-PSS parameters in the signature algorithm of the certificate but not in TBSCertificate.");
+                if (rsaSsaPssParamsInTbs.getHashAlgorithm().isEqual(ASNObjectIdentifier.SHA1))
+                    hashAlgorithm = new SecSHA1();
+                else if (rsaSsaPssParamsInTbs.getHashAlgorithm().isEqual(ASNObjectIdentifier.SHA256))
+                    hashAlgorithm = new BrariTro.CoreClasses.Cryptography.CryptoLib.SecSHA256();
+                else
+                    throw new System.FormatException("Unknown hash algorithm used by this certificate: " + signatureAlgorithmPos.toString());
             }
             else if (signatureAlgOid.isEqual(ASNObjectIdentifier.RSA_WITH_SHA1))
                 hashAlgorithm = new SecSHA1();
@@ -430,11 +438,19 @@ namespace BrariTro.CoreClasses.X509
             }
             tbsCert.addComponent(new ASNInteger(serialNumber));
 
-            ASNSequenceOrSet signatureAlgorithmAlgId = new ASNSequenceOrSet(ASNSequenceOrSet.SEQUENCE);
-            tbsCert.addComponent(signatureAlgorithmAlgId);
-            signatureInTbsAlg = hashAlgorithm.getOidWithRsa();
-            signatureAlgorithmAlgId.addComponent(signatureInTbsAlg);
-            signatureAlgorithmAlgId.addComponent(new ASNNull());
+            // A parsed PSS certificate keeps the algorithm and parameters that it was signed with.
+            if (pssAlgorithmInTbs != null)
+            {
+                tbsCert.addComponent(pssAlgorithmInTbs);
+            }
+            else
+            {
+                ASNSequenceOrSet signatureAlgorithmAlgId = new ASNSequenceOrSet(ASNSequenceOrSet.SEQUENCE);
+                tbsCert.addComponent(signatureAlgorithmAlgId);
+                signatureInTbsAlg = hashAlgorithm.getOidWithRsa();
+                signatureAlgorithmAlgId.addComponent(signatureInTbsAlg);
+                signatureAlgorithmAlgId.addComponent(new ASNNull());
+            }
 
             tbsCert.addComponent(issuer);
 

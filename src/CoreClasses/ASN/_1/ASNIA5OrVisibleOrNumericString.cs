@@ -4,8 +4,8 @@ using System.Text;
 namespace BrariTro.CoreClasses.ASN._1
 {
     /// <summary>
-    /// The ASCII string types (NumericString, IA5String, VisibleString, GeneralString); each is
-    /// written back under the tag it was read with.
+    /// The ASCII string types (NumericString, PrintableString, T61String, IA5String, VisibleString,
+    /// GeneralString); each is written back under the tag it was read with.
     /// </summary>
     public class ASNIA5OrVisibleOrNumericString : ASNObject
     {

@@ -264,7 +264,10 @@ namespace BrariTro.CoreClasses.ASN._1
                     underlyingObject = DER.decode(@in);
                 }
             }
-            catch (IOException) { }
+            catch (IOException e)
+            {
+                throw new FormatException("DER decoder cannot read ASN tagged object: " + e.Message);
+            }
             catch (FormatException)
             {
                 Log.write("DER decoder cannot parse ASN tagged object. Implicitly tagged = " + implicitlyTagged);

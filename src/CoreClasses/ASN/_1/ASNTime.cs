@@ -113,7 +113,7 @@ namespace BrariTro.CoreClasses.ASN._1
                             break;
                     }
                 }
-                catch (IndexOutOfRangeException e)
+                catch (ArgumentOutOfRangeException e)
                 {
                     throw new FormatException("Invalid ASNTime '" + str + "': " + e.Message);
                 }

@@ -357,6 +357,8 @@ namespace BrariTro.CoreClasses.ASN._1
                             val = new ASNIA5OrVisibleOrNumericString(valueDer, (byte)tagMasked);
                             break;
 
+                        case TAG_PRINTABLE_STRING:
+                        case TAG_T61_STRING:
                         case TAG_IA_STRING:
                         case TAG_VISIBLE_STRING:
                         case TAG_GENERAL_STRING:

@@ -185,13 +185,13 @@ namespace BrariTro.CoreClasses.Cryptography.X509
 				buffer.Append ("Given name = " + givenName + " ");
 			}
 			if (surname != null) {
-				buffer.Append ("Surname = " + surname);
+				buffer.Append ("Surname = " + surname + " ");
 			}
 			if (title != null) {
-				buffer.Append ("Title = " + title);
+				buffer.Append ("Title = " + title + " ");
 			}
 			if (description != null) {
-				buffer.Append ("Description = " + description);
+				buffer.Append ("Description = " + description + " ");
 			}
 			if (principalName != null) {
 				buffer.Append ("MS principal name = " + principalName + " ");
