@@ -16,6 +16,11 @@ if [ ! -f localhost.crt ]; then
   openssl x509 -req -sha256 -days 825 -in localhost.csr -CA ca.crt -CAkey ca.key -CAcreateserial \
     -extfile localhost.ext -out localhost.crt 2>/dev/null
 fi
+# The same certificate and key for the tests' server on the socket protocol, in a form Mono reads.
+if [ ! -f localhost.pfx ]; then
+  openssl pkcs12 -export -in localhost.crt -inkey localhost.key -out localhost.pfx -passout pass: \
+    -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1
+fi
 
 trusted=/usr/local/share/ca-certificates/security-stand-in-$(openssl x509 -in ca.crt -noout -fingerprint -sha1 | cut -d= -f2 | tr -d :).crt
 sudo=""

@@ -77,13 +77,18 @@ namespace BrariTro.Network
 		}
 
 		/// <summary>
-		/// The message is kept until sent. When not yet connected, connectSync sends it after the
-		/// handshake succeeds.
+		/// The message is kept until sent. When not yet connected, or while connecting, connectSync
+		/// sends it after the handshake succeeds. A connection that failed or was closed is opened
+		/// anew.
 		/// </summary>
 		public void sendMessage(byte[] message)
 		{
 			this.dataToSend = message;
-			if (this.state == ServerPort.ServerPortState.stateNotConnected)
+			if (this.state == ServerPort.ServerPortState.stateConnecting)
+			{
+				return;
+			}
+			if (this.state == ServerPort.ServerPortState.stateNotConnected || this.stream == null || !this.stream.CanWrite)
 			{
 				this.connect();
 				return;
@@ -215,6 +220,7 @@ namespace BrariTro.Network
 			}
 			catch (IOException)
 			{
+				this.changeState(ServerPort.ServerPortState.stateCantConnectToHost);
 			}
 		}
 
@@ -284,12 +290,16 @@ namespace BrariTro.Network
 					int bytesread = 0;
 					List<byte[]> datalist = new List<byte[]>();
 					
-					// Reads in 1024-byte chunks. The loop ends only after at least two chunks,
-					// when the last one is not 512 bytes long and ends in a zero byte.
+					// Reads in 1024-byte chunks. The loop ends at the end of the stream, or when a
+					// chunk that is not 512 bytes long ends in a zero byte.
 					while (receivecount != -1)
 					{
 						byte[] tempdata = new byte[1024];
 						receivecount = this.stream.Read(tempdata, 0, 1024);
+						if (receivecount == 0)
+						{
+							receivecount = -1;
+						}
 
 						if (receivecount != -1)
 						{
@@ -306,8 +316,8 @@ namespace BrariTro.Network
 								datalist.Add(written);
 							}
 							// For example, reads of 1024 and then 300 bytes ending in 0 stop the
-							// loop with bytesread at 1324.
-							if (datalist.Count > 1)	//only check after the first receipt
+							// loop with bytesread at 1324, and a single read of 300 such bytes at 300.
+							if (datalist.Count > 0)
 							{
 								byte[] tempLastpart = datalist[datalist.Count - 1];
 								if(tempLastpart.Length != 512 && tempLastpart[tempLastpart.Length-1] == 0)

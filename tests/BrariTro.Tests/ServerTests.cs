@@ -272,6 +272,37 @@ namespace BrariTro.Tests
             Assert.Equal(ResultCodeMsg.ResultCode.kResultAnonymousIdentity, recorder.waitCode("privateKeyVerificationResult"));
         }
         [Fact]
+        public void SocketProtocolWhenHttpsFails()
+        {
+            using (SocketServer socket = new SocketServer())
+            {
+                ElleBexIDApi serverAPI = new ElleBexIDApi(StandInServer.Host, socket.Port);
+                serverAPI.setListener(recorder);
+                // The answer comes on a connection that the server keeps open; the next request,
+                // after the first has ended, opens a new one.
+                socket.answer = new ResultCodeMsg(ResultCodeMsg.ResultCode.kResultUnsupportedMessageType);
+                for (int i = 0; i < 2; i++)
+                {
+                    serverAPI.testUserID("ida");
+                    Assert.Equal(ResultCodeMsg.ResultCode.kResultUnsupportedMessageType, recorder.waitCode("testUserIDResult"));
+                }
+
+                // A server that closes the connection without an answer.
+                socket.answer = null;
+                serverAPI.testUserID("ida");
+                Assert.Equal(SecLocString.getString("server_connection_closed"), recorder.wait("handleError")[1]);
+
+                // One that drops it in the handshake, for this request and the next.
+                socket.tls = false;
+                for (int i = 0; i < 2; i++)
+                {
+                    serverAPI.testUserID("ida");
+                    Assert.Equal(SecLocString.getString("cant_connect_to_server"), recorder.wait("handleError")[1]);
+                }
+            }
+        }
+
+        [Fact]
         public void ProxySettingsCarryTheRequests()
         {
             // A proxy that notes each CONNECT it is asked for, and refuses it.
