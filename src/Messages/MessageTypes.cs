@@ -44,7 +44,7 @@ namespace BrariTro.Messages
 
     public enum ElleBexIDMsgTags
     {
-        MSG_GET_IDENTITY_INFORMATION_RESULT = (int)MessageTypes.MessageTypeID.kIdentityInfoResultMsg,
+        MSG_GET_IDENTITY_INFORMATION = 17,
         MSG_GET_PERSONAL_DATA = 19,
         MSG_VALIDATE_RESTORATION_CODE = 40,
         MSG_ENABLE_RESTORATION = 42,

@@ -297,11 +297,11 @@ namespace BrariTro.Model
 
         /// <summary>
         /// Matches Equals, since equal servers share an address. Servers that differ only by port
-        /// get the same hash.
+        /// get the same hash, and so do servers without an address.
         /// </summary>
         public override int GetHashCode()
         {
-            return address.GetHashCode();
+            return address == null ? 0 : address.GetHashCode();
         }
     }
 }

@@ -90,7 +90,7 @@ namespace BrariTro.Model
         /// Rebuilds an account written by saveToDictionary. Every numeric, boolean and enum key
         /// must be present: a missing key leaves dictValue null, and the Parse call then throws.
         /// userID, accountDescription, deviceID and the host address may be absent and then stay
-        /// null. Enum values are read by name, as ToString wrote them; Enum.Parse also accepts the
+        /// null; so may the port, which then stays 0. Enum values are read by name, as ToString wrote them; Enum.Parse also accepts the
         /// numeric form.
         /// </summary>
         public MobileAuthAccount(Dictionary<string, string> dict)
@@ -139,7 +139,7 @@ namespace BrariTro.Model
             this.serverAddress = dictValue;
 
             dict.TryGetValue(KeyPortNumber, out dictValue);
-            this.serverPort = Int32.Parse(dictValue);
+            Int32.TryParse(dictValue, out this.serverPort);
 
             // Only the device index is read back. The saved device name is not, so deviceName
             // stays null on this path until assignDeviceName runs.
@@ -243,7 +243,7 @@ namespace BrariTro.Model
             }
 
             getServer();
-            return getServerAddressString();
+            return this.server == null ? null : this.server.getServerAddressString();
         }
 
         /// <summary>

@@ -833,7 +833,9 @@ namespace BrariTro.Network
                 ret = new GetPortalSessionsResultMsg(typeID, version);
                 break;
             default:
+                // Read as a plain result code message, which handleMessage logs and drops.
                 Log.write("ElleBexIDApi : createMessage: unknown type id " + typeID);
+                ret = new ResultCodeMsg(typeID, version);
                 break;
         }
         // The body is attached only after the concrete class is chosen, so parsing follows that

@@ -80,6 +80,19 @@ namespace BrariTro.Network
             return num * num2 + ((this.userID != null) ? this.userID.GetHashCode() : 0);
         }
 
+        public override int GetHashCode()
+        {
+            return hashCode();
+        }
+
+        /// <summary>
+        /// The shown list compares notices by content, as equals does.
+        /// </summary>
+        public override bool Equals(object obj)
+        {
+            return equals(obj);
+        }
+
         /// <summary>
         /// String fields match ordinally and case-sensitively, and null matches only null. The
         /// shown lists match only when both are null or they are the same list instance.

@@ -8,6 +8,7 @@ using BrariTro.CoreClasses.Cryptography.PKCS;
 using BrariTro.CoreClasses.X509;
 using BrariTro.Messages;
 using BrariTro.Messages.ChallengeResponse;
+using BrariTro.Messages.IdentityInformation;
 using BrariTro.Network;
 using GalroTo.Utilities.Mathematics;
 using Xunit;
@@ -78,6 +79,18 @@ namespace BrariTro.Tests
             // The result code follows the version, as in every message body.
             ResultCodeMsg result = roundTrip<ResultCodeMsg>(new ResultCodeMsg(ResultCodeMsg.ResultCode.kResultAnonymousIdentity));
             Assert.Equal(ResultCodeMsg.ResultCode.kResultAnonymousIdentity, result.getResultCode());
+
+            // A request goes under its own type, not under that of its result.
+            Assert.Equal((int)ElleBexIDMsgTags.MSG_GET_IDENTITY_INFORMATION, new GetIdentityInfoMsg("user", 1).getTypeID());
+
+            // A type that this program does not know is read and dropped.
+            ElleBexIDApi api = new ElleBexIDApi("localhost", 443);
+            api.handleMessage(api.createMessage(99, 1, result.getASNMessageBody()));
+
+            // A server notice is known by its content.
+            ServerInfoMessage notice = new ServerInfoMessage("Maintenance at ten", "Server", api);
+            notice.addShownInfoMessage(new ServerInfoMessage("Maintenance at ten", "Server", api));
+            Assert.True(notice.hasInfoMessageBeenShown(new ServerInfoMessage("Maintenance at ten", "Server", api)));
         }
 
         [Fact]

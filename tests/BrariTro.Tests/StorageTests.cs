@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using BrariTro.CoreClasses.Cryptography.CryptoLib;
 using BrariTro.Model;
 using Xunit;
@@ -75,6 +76,14 @@ namespace BrariTro.Tests
             // Both IDs share the one server entry.
             Assert.Same(read.getServer(), data.getDisabledAccount(data.getDisabledIdentitiesCount() - 1).getServer());
             Assert.True(data.getNextAvailableAccountID() > disabled.getAccountID());
+
+            // An ID saved while no known server matched it is read back without one.
+            Dictionary<string, string> saved = new Dictionary<string, string>();
+            newAccount("serverless", null).saveToDictionary(saved);
+            MobileAuthAccount serverless = new MobileAuthAccount(saved);
+            Assert.Equal("serverless", serverless.getUserID());
+            Assert.Null(serverless.getServerAddressString());
+            Assert.Contains(new IdentityServer(new Dictionary<string, string>()), new HashSet<IdentityServer> { new IdentityServer(new Dictionary<string, string>()) });
         }
     }
 }

@@ -11,7 +11,7 @@ namespace BrariTro.Messages.IdentityInformation {
 		/// The language is captured at construction, so a later culture change does not affect an
 		/// existing message.
 		/// </summary>
-		public GetIdentityInfoMsg(string theUserID, int theKeyID) : base((int)ElleBexIDMsgTags.MSG_GET_IDENTITY_INFORMATION_RESULT, 1, theUserID, theKeyID)
+		public GetIdentityInfoMsg(string theUserID, int theKeyID) : base((int)ElleBexIDMsgTags.MSG_GET_IDENTITY_INFORMATION, 1, theUserID, theKeyID)
 		{
 			// This is a two-letter language name such as "en", or "iv" under the invariant
 			// culture.
