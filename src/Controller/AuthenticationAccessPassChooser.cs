@@ -391,7 +391,7 @@ namespace BrariTro.Controller
                         message = string.Format(SecLocString.getString("sign_in_for_1_s_at_2_s_3_s_at_4_s_was_retracted_"), new object[] { this.identity.getUserID(), this.serverName, this.serverURL, this.stringFromDate(this.sessionDate) });
                         break;
                     default:
-                        message = string.Format(SecLocString.getString("sign_in_for_1_s_at_2_s_3_s_at_4_s_was_retracted_"), new object[] { this.identity.getUserID(), this.serverName, this.serverURL, this.stringFromDate(this.sessionDate), ElleBexIDMessages.messageContentForResultCode(resultCode) });
+                        message = string.Format(SecLocString.getString("sign_in_for_1_s_at_2_s_3_s_at_4_s_failed_due_to_5_s_"), new object[] { this.identity.getUserID(), this.serverName, this.serverURL, this.stringFromDate(this.sessionDate), ElleBexIDMessages.messageContentForResultCode(resultCode) });
                         break;
                 }
                 if (message != null)

@@ -639,7 +639,8 @@ namespace BrariTro.Controller
 
         /// <summary>
         /// Also stores the password as a side effect. A minLength of 0 turns off the minimum check,
-        /// so an empty password then passes. Only characters 32 to 126 (space to tilde) are
+        /// so an empty password then passes, and a maxLength of 0 the maximum check, as in
+        /// messageContentForInvalidPassword. Only characters 32 to 126 (space to tilde) are
         /// allowed, so "pässwort" is rejected because "ä" is 228.
         /// </summary>
         public bool isPasswordValid(string passw)
@@ -649,6 +650,11 @@ namespace BrariTro.Controller
             int minLength = AppProperties.intValueForKey("ellebexid_password_minimum_length_chars");
             //if minLength is 0, no check of the minimum length has to be done
             if (minLength > 0 && passw.Length < minLength)
+            {
+                return false;
+            }
+            int maxLength = AppProperties.intValueForKey("ellebexid_password_maximum_length_chars");
+            if (maxLength > 0 && passw.Length > maxLength)
             {
                 return false;
             }
@@ -886,14 +892,17 @@ namespace BrariTro.Controller
                 //stop registration on unreachable servers
                 container.Dispatcher.Invoke(() =>
                         {
-                            RegIDServer v = (RegIDServer)container.Content;
-                            v.stopProgress();
+                            if (container.Content is RegIDServer)
+                            {
+                                RegIDServer v = (RegIDServer)container.Content;
+                                v.stopProgress();
 
-                            container.Dispatcher.Invoke(() =>
-                                    {
-                                        RegIDServer rs = (RegIDServer)container.Content;
-                                        rs.serverField.Foreground = new SolidColorBrush(Color.FromRgb(255, 0, 0));
-                                    });
+                                container.Dispatcher.Invoke(() =>
+                                        {
+                                            RegIDServer rs = (RegIDServer)container.Content;
+                                            rs.serverField.Foreground = new SolidColorBrush(Color.FromRgb(255, 0, 0));
+                                        });
+                            }
                         });
             }
         }
@@ -901,8 +910,8 @@ namespace BrariTro.Controller
         /// <summary>
         /// Accepts "host" with the default port from the app properties, or "host:port". For
         /// example, "host:8443" gives port 8443. "a:b:c" splits into three parts and is rejected,
-        /// and "host:abc" fails the parse and is rejected. Returns true when the address was
-        /// rejected.
+        /// and "host:abc", or a port too big for an int, fails the parse and is rejected. Returns
+        /// true when the address was rejected.
         /// </summary>
         public bool serverAddressEntered(string serverAddress)
         {
@@ -925,6 +934,10 @@ namespace BrariTro.Controller
                             port = Int32.Parse(tmpAddr[1]);
                         }
                         catch (FormatException)
+                        {
+                            invalidServer = true;
+                        }
+                        catch (OverflowException)
                         {
                             invalidServer = true;
                         }
@@ -1129,6 +1142,7 @@ namespace BrariTro.Controller
                     container.Dispatcher.Invoke(() =>
                             {
                                 ResIDRestorationCode v = (ResIDRestorationCode)container.Content;
+                                v.stopProgress();
                                 v.restorationField.Foreground = new SolidColorBrush(Color.FromRgb(255, 0, 0));
                             });
                     return;

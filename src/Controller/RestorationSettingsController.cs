@@ -124,6 +124,12 @@ namespace BrariTro.Controller
                     container.Content = controller;
                 }));
             }
+            else
+            {
+                UIHelper.showStandardAlertWithTitle(ElleBexIDMessages.messagesTitleForResultCode(resultCode),
+                    ElleBexIDMessages.messageContentForResultCode(resultCode));
+                backClicked();
+            }
         }
 
 
@@ -225,6 +231,21 @@ namespace BrariTro.Controller
                 {
                     UIHelper.showStandardAlertWithTitle(ElleBexIDMessages.messagesTitleForResultCode(resultCode),
                         ElleBexIDMessages.messageContentForResultCode(resultCode));
+                    // The view that sent the request takes input again.
+                    container.Dispatcher.Invoke(new Action(() =>
+                    {
+                        if (container.Content is RestorationSettings)
+                        {
+                            ((RestorationSettings)container.Content).progress.Visibility = Visibility.Hidden;
+                            ((RestorationSettings)container.Content).toggleButtons(true);
+                            GUI.CoverView.removeFromView(((RestorationSettings)container.Content).Content);
+                        }
+                        else
+                        {
+                            ((RestorationSettingsActivated)container.Content).progress.Visibility = Visibility.Hidden;
+                            GUI.CoverView.removeFromView(((RestorationSettingsActivated)container.Content).Content);
+                        }
+                    }));
                 }
 
             }
