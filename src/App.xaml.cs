@@ -139,7 +139,8 @@ namespace BrariTro
             if (Uri.TryCreate(arg, UriKind.Absolute, out uri) &&
                 String.Equals(uri.Scheme, UriScheme, StringComparison.OrdinalIgnoreCase))
             {
-                Log.write("Started with URL: " + uri.AbsoluteUri);
+                // The query may hold a password and a restore code, so only the action is logged.
+                Log.write("Started with URL: " + uri.GetLeftPart(UriPartial.Path));
                 // The window is switched to tab 0, shown and activated before parsing, so the
                 // account is added while the window is visible.
                 MainView.getInstance().changeTab(0);

@@ -96,6 +96,11 @@ namespace BrariTro
 
         private void arrangeLayout()
         {
+            // A second Show places the buttons and columns anew.
+            buttonGrid.Children.Clear();
+            buttonGrid.ColumnDefinitions.Clear();
+            textIconGrid.ColumnDefinitions.Clear();
+
             // Arrange buttons
             for(int i = 0; i < buttons.Count; i++)
             {

@@ -61,6 +61,7 @@ namespace BrariTro
                 // handler for the link.
                 System.Diagnostics.Process.Start("https://www.vendor.example/video/SignInWithElleBexID.m4v.mp4");
             }
+            AX?.Close();
         }
 
         private void stopVideo(Object sender, EventArgs e)

@@ -26,11 +26,12 @@ namespace BrariTro.GUI
         }
 
         /// <summary>
-        /// Stops the animation when the control is hidden, otherwise starts it.
+        /// Stops the animation when the control is no longer visible (hidden, collapsed or on a
+        /// view that is not shown), otherwise starts it.
         /// </summary>
         private void changedVisibility(object sender, DependencyPropertyChangedEventArgs e)
         {
-            if (this.Visibility == Visibility.Hidden)
+            if (!this.IsVisible)
             {
                 stopAnimation();
                 return;

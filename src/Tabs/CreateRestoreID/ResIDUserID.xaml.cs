@@ -106,7 +106,8 @@ namespace BrariTro.Tabs.CreateRestoreID
         /// </summary>
         private void onLoaded(object sender, RoutedEventArgs e)
         {
-            // Add GestureKey for return to handlerclass
+            // Add GestureKey for return to handlerclass, in place of the one added before
+            this.CommandBindings.Clear();
             RoutedCommand cmd = new RoutedCommand();
             cmd.InputGestures.Add(new KeyGesture(Key.Return));
             this.CommandBindings.Add(new CommandBinding(cmd, this.nextClicked));

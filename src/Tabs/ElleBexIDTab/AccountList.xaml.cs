@@ -275,7 +275,8 @@ namespace BrariTro.Tabs.ElleBexIDTab
 
      public void parseURL(Uri url)
      {
-        Log.write("Parsing URL in AccountList:" + url);
+        // The query may hold a password and a restore code, so only the action is logged.
+        Log.write("Parsing URL in AccountList:" + url.GetLeftPart(UriPartial.Path));
         string host = url.Host;
         string restorecode = null;
         string password = null;
@@ -316,11 +317,13 @@ namespace BrariTro.Tabs.ElleBexIDTab
            string[] parameters = query.Split('&');
            foreach (string parameter in parameters)
            {
-              string[] keyValue = parameter.Split('=');
+              // A value may hold '=' itself, as a padded code does.
+              string[] keyValue = parameter.Split(new char[] { '=' }, 2);
               if (keyValue != null && keyValue.Length == 2)
               {
-                 // Keys are compared without regard to case; values keep theirs.
+                 // Keys are compared without regard to case; values keep theirs, percent-decoded.
                  keyValue[0] = keyValue[0].ToLower();
+                 keyValue[1] = Uri.UnescapeDataString(keyValue[1]);
                  if (keyValue[0].Equals("ellebexid"))
                     ellebexid = keyValue[1];
                  else if (keyValue[0].Equals("idserverurl"))
@@ -349,7 +352,7 @@ namespace BrariTro.Tabs.ElleBexIDTab
                  Log.write("Can't parse parameter: " + parameter);
            }
         }
-        Log.write("Action: " + action + " UserID: " + ellebexid + " idserverurl: " + idServerUrl + " restorecode: " + restorecode);
+        Log.write("Action: " + action + " UserID: " + ellebexid + " idserverurl: " + idServerUrl + " restorecode " + (restorecode != null ? "is set" : "is null"));
 
         if (authenticate)
         {
@@ -367,7 +370,11 @@ namespace BrariTro.Tabs.ElleBexIDTab
               {
                  string[] hostAndPort = idServerUrl.Split(':');
                  address = hostAndPort[0];
-                 if (!int.TryParse(hostAndPort[1], out port))
+                 // A port that does not parse leaves the default one.
+                 int parsedPort;
+                 if (int.TryParse(hostAndPort[1], out parsedPort))
+                    port = parsedPort;
+                 else
                     Log.write("Can't parse port number for idserverurl: " + idServerUrl);
               }
            }
@@ -411,7 +418,11 @@ namespace BrariTro.Tabs.ElleBexIDTab
            {
               string[] hostAndPort = idServerUrl.Split(':');
               idServerAddress = hostAndPort[0];
-              if (!int.TryParse(hostAndPort[1], out idServerPort))
+              // A port that does not parse leaves the default one.
+              int parsedPort;
+              if (int.TryParse(hostAndPort[1], out parsedPort))
+                 idServerPort = parsedPort;
+              else
                  Log.write("Can't parse port number for idserverurl: " + idServerUrl);
            }
            identityAssistant.setServer(new IdentityServer(idServerAddress, idServerPort));

@@ -364,7 +364,8 @@ namespace BrariTro.Tabs.ElleBexIDTab
         /// </summary>
         private void onLoaded(object sender, RoutedEventArgs e)
         {
-            // register keyboard 'enter' event
+            // register keyboard 'enter' event, in place of the one registered before
+            this.CommandBindings.Clear();
             RoutedCommand command = new RoutedCommand();
             command.InputGestures.Add(new KeyGesture(Key.Return));
             this.CommandBindings.Add(new CommandBinding(command, nextClicked));
