@@ -140,6 +140,7 @@ namespace BrariTro.Tests
             SecSHA256 sha = new SecSHA256();
             sha.update(der, 4, 470);
             Assert.Equal(sha.digest(), certificate.getToBeSignedHash());
+            Assert.Equal(der, certificate.getEncoded());
 
             // A name without common name, organization or country hashes as well.
             Assert.Equal(new Name().GetHashCode(), new Name().GetHashCode());

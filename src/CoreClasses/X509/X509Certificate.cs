@@ -381,7 +381,8 @@ namespace BrariTro.CoreClasses.X509
 
         /// <summary>
         /// Both the outer algorithm and the TBS algorithm come from hashAlgorithm.getOidWithRsa()
-        /// with a NULL parameter, so the two always agree in an encoded certificate.
+        /// with a NULL parameter, or both are the PSS algorithm of a parsed certificate, so the two
+        /// always agree in an encoded certificate.
         /// </summary>
         protected override ASNSequenceOrSet buildCert()
         {
@@ -389,11 +390,18 @@ namespace BrariTro.CoreClasses.X509
             ASNSequenceOrSet tbsCert = getTbsCert();
             totalSequence.addComponent(tbsCert);
 
-            ASNSequenceOrSet signatureAlgorithmAlgId = new ASNSequenceOrSet(ASNSequenceOrSet.SEQUENCE);
-            totalSequence.addComponent(signatureAlgorithmAlgId);
-            signatureAlgOid = hashAlgorithm.getOidWithRsa();
-            signatureAlgorithmAlgId.addComponent(signatureAlgOid);
-            signatureAlgorithmAlgId.addComponent(new ASNNull());
+            if (pssAlgorithmInTbs != null)
+            {
+                totalSequence.addComponent(pssAlgorithmInTbs);
+            }
+            else
+            {
+                ASNSequenceOrSet signatureAlgorithmAlgId = new ASNSequenceOrSet(ASNSequenceOrSet.SEQUENCE);
+                totalSequence.addComponent(signatureAlgorithmAlgId);
+                signatureAlgOid = hashAlgorithm.getOidWithRsa();
+                signatureAlgorithmAlgId.addComponent(signatureAlgOid);
+                signatureAlgorithmAlgId.addComponent(new ASNNull());
+            }
 
             // The first BIT STRING content byte is the count of unused bits. The zero added in
             // front says the signature fills whole bytes. The same applies to the key bits below.
@@ -416,8 +424,8 @@ namespace BrariTro.CoreClasses.X509
 
         /// <summary>
         /// Throws IOException if any required field is unset. Building also overwrites
-        /// signatureInTbsAlg and publicKeyDer, so getPublicKeyDer afterwards returns the rebuilt
-        /// key sequence.
+        /// signatureInTbsAlg (but for a parsed PSS certificate) and publicKeyDer, so
+        /// getPublicKeyDer afterwards returns the rebuilt key sequence.
         /// </summary>
         private ASNSequenceOrSet getTbsCert()
         {
