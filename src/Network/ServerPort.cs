@@ -317,14 +317,11 @@ namespace BrariTro.Network
 							}
 							// For example, reads of 1024 and then 300 bytes ending in 0 stop the
 							// loop with bytesread at 1324, and a single read of 300 such bytes at 300.
-							if (datalist.Count > 0)
+							byte[] tempLastpart = datalist[datalist.Count - 1];
+							if(tempLastpart.Length != 512 && tempLastpart[tempLastpart.Length-1] == 0)
 							{
-								byte[] tempLastpart = datalist[datalist.Count - 1];
-								if(tempLastpart.Length != 512 && tempLastpart[tempLastpart.Length-1] == 0)
-								{
-									//we got last part
-									receivecount = -1;
-								}
+								//we got last part
+								receivecount = -1;
 							}
 						}
 						
