@@ -26,8 +26,7 @@ namespace BrariTro.Tests
 
         public SocketServer()
         {
-            string root = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Parent.Parent.Parent.Parent.FullName;
-            certificate = new X509Certificate2(Path.Combine(root, "stubs", "IdentityServer", "certs", "localhost.pfx"), "");
+            certificate = new X509Certificate2(Path.Combine(StandInServer.Certs, "localhost.pfx"), "");
             listener.Start();
             Port = ((IPEndPoint)listener.LocalEndpoint).Port;
             Task.Run(() =>

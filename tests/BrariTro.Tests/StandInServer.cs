@@ -20,6 +20,14 @@ namespace BrariTro.Tests
         public readonly int Port;
         private readonly Process process;
 
+        // tests/BrariTro.Tests/bin/<configuration>/net48 -> the stand-in's output of the same configuration.
+        private static readonly DirectoryInfo output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+        private static readonly string Stubs = Path.Combine(output.Parent.Parent.Parent.Parent.Parent.FullName, "stubs", "IdentityServer");
+        /// <summary>
+        /// The stand-in's certificates, made by stubs/make-certs.sh.
+        /// </summary>
+        internal static readonly string Certs = Path.Combine(Stubs, "certs");
+
         public StandInServer()
         {
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
@@ -27,15 +35,10 @@ namespace BrariTro.Tests
             Port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
 
-            // tests/BrariTro.Tests/bin/<configuration>/net48 -> the stand-in's output of the same configuration.
-            DirectoryInfo output = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
-            string configuration = output.Parent.Name;
-            string root = output.Parent.Parent.Parent.Parent.Parent.FullName;
-            string stubs = Path.Combine(root, "stubs", "IdentityServer");
             ProcessStartInfo start = new ProcessStartInfo("dotnet",
-                "\"" + Path.Combine(stubs, "bin", configuration, "net10.0", "IdentityServer.dll") + "\" --urls https://" + Host + ":" + Port);
+                "\"" + Path.Combine(Stubs, "bin", output.Parent.Name, "net10.0", "IdentityServer.dll") + "\" --urls https://" + Host + ":" + Port);
             start.UseShellExecute = false;
-            start.EnvironmentVariables["CERTS"] = Path.Combine(stubs, "certs");
+            start.EnvironmentVariables["CERTS"] = Certs;
             process = Process.Start(start);
 
             for (int i = 0; ; i++)
